@@ -1,0 +1,33 @@
+using System;
+
+namespace lorreBex;
+
+/// <summary>
+/// Backed by uint so 0x80000000 fits. OFFLINE and OFFLINEIFNOTCONNECTED are the same bit and cannot
+/// be told apart.
+/// </summary>
+[Flags]
+public enum WebBrowserDownloadControlFlags : uint
+{
+	DLIMAGES = 0x10u,
+	VIDEOS = 0x20u,
+	BGSOUNDS = 0x40u,
+	NO_SCRIPTS = 0x80u,
+	NO_JAVA = 0x100u,
+	NO_RUNACTIVEXCTLS = 0x200u,
+	NO_DLACTIVEXCTLS = 0x400u,
+	DOWNLOADONLY = 0x800u,
+	NO_FRAMEDOWNLOAD = 0x1000u,
+	RESYNCHRONIZE = 0x2000u,
+	PRAGMA_NO_CACHE = 0x4000u,
+	NO_BEHAVIORS = 0x8000u,
+	NO_METACHARSET = 0x10000u,
+	URL_ENCODING_DISABLE_UTF8 = 0x20000u,
+	URL_ENCODING_ENABLE_UTF8 = 0x40000u,
+	NOFRAMES = 0x80000u,
+	FORCEOFFLINE = 0x10000000u,
+	NO_CLIENTPULL = 0x20000000u,
+	SILENT = 0x40000000u,
+	OFFLINEIFNOTCONNECTED = 0x80000000u,
+	OFFLINE = 0x80000000u
+}
