@@ -76,7 +76,7 @@ namespace lorreBex
             // This must run first. It creates timer1 and hooks up Tick, Load and ControlRemoved,
             // so touching timer1 before this call gives a NullReferenceException.
             InitializeComponent();
-
+            m_SaveFileMode = 2;
         }
         #endregion
 
@@ -87,9 +87,7 @@ namespace lorreBex
         #region 创建XMLHTTP对象
         private object 创建XMLHTTP对象(bool Server端)
         {
-            // This always returns null whatever the Server端 flag, so every caller must handle a
-            // null object.
-            return null;
+            return Microsoft.VisualBasic.Interaction.CreateObject(Server端 ? "MSXML2.ServerXMLHTTP" : "Microsoft.XMLHTTP");
         }
         #endregion
 
@@ -98,7 +96,7 @@ namespace lorreBex
         /// 请求状态
         /// </summary>
         #region 请求状态
-        public long ReadyStateNow { get { return 0; } }
+        public long ReadyStateNow { get { return m_xmlDown == null ? 0 : ((dynamic)m_xmlDown).readyState; } }
         #endregion
 
 
@@ -137,7 +135,7 @@ namespace lorreBex
         /// 返回状态
         /// </summary>
         #region 返回状态
-        public long StatusNow { get { return 0; } }
+        public long StatusNow { get { return m_xmlDown == null ? 0 : ((dynamic)m_xmlDown).status; } }
         #endregion
 
 
@@ -145,7 +143,7 @@ namespace lorreBex
         /// 只读表示返回的状态信息
         /// </summary>
         #region 只读表示返回的状态信息
-        public string StatusTextNow { get { return $""; } }
+        public string StatusTextNow { get { return m_xmlDown == null ? null : ((dynamic)m_xmlDown).statusText; } }
         #endregion
 
 
@@ -185,7 +183,7 @@ namespace lorreBex
         /// 方法返回该报头中的 Server 域的值
         /// </summary>
         #region 方法返回该报头中的 Server 域的值
-        public string getResponseHeaderNowServer { get { return null; } }
+        public string getResponseHeaderNowServer { get { return 响应头("Server"); } }
         #endregion
 
 
@@ -193,7 +191,7 @@ namespace lorreBex
         /// 方法返回该报头中的 Content-Type 域的值
         /// </summary>
         #region 方法返回该报头中的 Content-Type 域的值
-        public string getResponseHeaderNowContent_Type { get { return null; } }
+        public string getResponseHeaderNowContent_Type { get { return 响应头("Content-Type"); } }
         #endregion
 
 
@@ -203,7 +201,7 @@ namespace lorreBex
         /// 如果http 响应报文头中，没有包含 Content-Length，则该方法返回 null
         /// </summary>
         #region 方法返回该报头中的 Content-Length 域的值
-        public string getResponseHeaderNowContent_Length { get { return null; } }
+        public string getResponseHeaderNowContent_Length { get { return 响应头("Content-Length"); } }
         #endregion
 
 
@@ -211,7 +209,7 @@ namespace lorreBex
         /// 方法返回该报头中的 Content-Location 域的值
         /// </summary>
         #region 方法返回该报头中的 Content-Location 域的值
-        public string getResponseHeaderNowContent_Location { get { return null; } }
+        public string getResponseHeaderNowContent_Location { get { return 响应头("Content-Location"); } }
         #endregion
 
 
@@ -219,7 +217,7 @@ namespace lorreBex
         /// 方法返回该报头中的 Content-Disposition 域的值
         /// </summary>
         #region 方法返回该报头中的 Content-Disposition 域的值
-        public string getResponseHeaderNowContent_Disposition { get { return null; } }
+        public string getResponseHeaderNowContent_Disposition { get { return 响应头("Content-Disposition"); } }
         #endregion
 
 
@@ -227,7 +225,19 @@ namespace lorreBex
         /// 请求实例返回的整个格式化好的HTTP响应头部信息
         /// </summary>
         #region 请求实例返回的整个格式化好的HTTP响应头部信息
-        public string GetAllResponseHeadersNow { get { return null; } }
+        public string GetAllResponseHeadersNow { get { return m_xmlDown == null ? null : ((dynamic)m_xmlDown).getAllResponseHeaders(); } }
+        #endregion
+
+
+        /// <summary>
+        /// 返回指定报头域的值，报头中没有该域时返回 null
+        /// </summary>
+        #region 返回指定报头域的值
+        private string 响应头(string 域)
+        {
+            string 值 = m_xmlDown == null ? null : ((dynamic)m_xmlDown).getResponseHeader(域);
+            return string.IsNullOrEmpty(值) ? null : 值;
+        }
         #endregion
         #endregion
 
@@ -236,7 +246,7 @@ namespace lorreBex
         /// 返回二进制数据，开发者可以使用嗅探技巧，确定内容类型
         /// </summary>
         #region 返回二进制数据，开发者可以使用嗅探技巧，确定内容类型
-        public byte[] ResponseBodyNow { get { return null; } }
+        public byte[] ResponseBodyNow { get { return m_xmlDown == null ? null : ((dynamic)m_xmlDown).responseBody; } }
         #endregion
 
 
@@ -244,7 +254,7 @@ namespace lorreBex
         /// 返回字符串数据
         /// </summary>
         #region 返回字符串数据
-        public string ResponseTextNow { get { return null; } }
+        public string ResponseTextNow { get { return m_xmlDown == null ? null : ((dynamic)m_xmlDown).responseText; } }
         #endregion
 
 
@@ -272,11 +282,63 @@ namespace lorreBex
         #region 时钟事件
         /// <summary>
         /// The Windows Forms timer raises Tick on the UI thread, and only while Enabled is true.
-        /// InitializeComponent never sets Enabled or Interval, so the timer stays off with the
-        /// default 100 ms interval.
+        /// InitializeComponent never sets Enabled or Interval, so the timer stays off until Send starts
+        /// it, with the default 100 ms interval.
         /// </summary>
         private void timer1_Tick(object sender, EventArgs e)
         {
+            long state = ReadyStateNow;
+            if (m_DownStatusInfo != DownState[state])
+            {
+                m_DownStatusInfo = DownState[state];
+                OnReadyStateChange?.Invoke(this, EventArgs.Empty);
+            }
+            if (state != 4)
+                return;
+            timer1.Stop();
+            string err = null;
+            try
+            {
+                if (StatusNow != 200)
+                    err = $"{StatusNow} {StatusTextNow}";
+                else
+                {
+                    m_ResponseText = string.IsNullOrEmpty(m_WebCode) ? ResponseTextNow : ADODBStreamObj2Txt(ResponseBodyNow, m_WebCode);
+                    if (!string.IsNullOrEmpty(m_SaveFile))
+                    {
+                        dynamic 流 = Microsoft.VisualBasic.Interaction.CreateObject("ADODB.Stream");
+                        流.Type = 1;
+                        流.Open();
+                        流.Write(ResponseBodyNow);
+                        流.SaveToFile(m_SaveFile, (int)m_SaveFileMode);
+                        流.Close();
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                err = ex.Message;
+            }
+            if (err != null)
+            {
+                下载出错(err);
+                return;
+            }
+            m_DownOK = true;
+            OnDateArrived?.Invoke(this, EventArgs.Empty);
+        }
+        #endregion
+
+
+        /// <summary>
+        /// 出现错误时停止时钟，记下错误信息并触发OnDateErr
+        /// </summary>
+        #region 下载出错
+        private void 下载出错(string 信息)
+        {
+            timer1.Stop();
+            m_DownStatusInfo = 信息;
+            OnDateErr?.Invoke(this, EventArgs.Empty);
         }
         #endregion
         #endregion
@@ -284,14 +346,21 @@ namespace lorreBex
         /// 将ADODB.Stream对象保存的内容，转成文本
         /// </summary>
         #region 将ADODB.Stream对象保存的内容，转成文本
-        /// <param name="ob">ADODB.Stream</param>
+        /// <param name="ob">写入ADODB.Stream的二进制数据</param>
         /// <param name="charset">charset:gb2312|utf-8|...</param>
         /// <returns></returns>
         public string ADODBStreamObj2Txt(object ob, string charset)
         {
-            // This returns null for any stream object and any charset, so callers must not
-            // dereference the result.
-            return null;
+            dynamic 流 = Microsoft.VisualBasic.Interaction.CreateObject("ADODB.Stream");
+            流.Type = 1;
+            流.Open();
+            流.Write(ob);
+            流.Position = 0;
+            流.Type = 2;
+            流.Charset = charset;
+            string txt = 流.ReadText();
+            流.Close();
+            return txt;
         }
         #endregion
         #region 当控件的值有变化时，再重新打开控件的话，才会应用到下载连接URL
@@ -310,6 +379,8 @@ namespace lorreBex
         #region 初始化URL资源传输
         public void Open(string method, string url, string sSavePath)
         {
+            m_SaveFile = sSavePath;
+            Open(method, url);
         }
         #endregion
 
@@ -320,6 +391,19 @@ namespace lorreBex
         #region 初始化URL资源传输
         public void Open(string method, string url)
         {
+            m_url = url;
+            m_DownOK = false;
+            m_ResponseText = null;
+            try
+            {
+                m_xmlDown = 创建XMLHTTP对象(false);
+                ((dynamic)m_xmlDown).open(method, url, true);
+                m_DownStatusInfo = DownState[ReadyStateNow];
+            }
+            catch (Exception ex)
+            {
+                下载出错(ex.Message);
+            }
         }
         #endregion
 
@@ -332,6 +416,7 @@ namespace lorreBex
         /// </summary>
         public void SetRequestHeader(string Header, string Value)
         {
+            ((dynamic)m_xmlDown).setRequestHeader(Header, Value);
         }
         #endregion
 
@@ -343,6 +428,16 @@ namespace lorreBex
 
         public void Send(string txt)
         {
+            m_StartTime = DateTime.Now.Ticks;
+            try
+            {
+                ((dynamic)m_xmlDown).send(txt);
+                timer1.Start();
+            }
+            catch (Exception ex)
+            {
+                下载出错(ex.Message);
+            }
         }
 
         /// <summary>
@@ -350,6 +445,7 @@ namespace lorreBex
         /// </summary>
         public void Send()
         {
+            Send(null);
         }
         #endregion
 
@@ -361,6 +457,9 @@ namespace lorreBex
         #region 中断请求
         public void Close()
         {
+            timer1.Stop();
+            if (m_xmlDown != null)
+                ((dynamic)m_xmlDown).abort();
         }
         #endregion
 
