@@ -37,7 +37,7 @@ namespace ADODB
         }
 
         /// <summary>Options 2 creates or overwrites; 1 refuses a file that exists.</summary>
-        public void SaveToFile(string FileName, int Options = 1)
+        public void SaveToFile(string FileName, int Options)
         {
             using (var file = new FileStream(FileName, Options == 2 ? FileMode.Create : FileMode.CreateNew))
                 m_data.WriteTo(file);
