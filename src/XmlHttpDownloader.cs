@@ -463,6 +463,19 @@ namespace lorreBex
         }
         #endregion
 
+
+        /// <summary>
+        /// 释放资源：连同容器释放timer1
+        /// </summary>
+        #region 释放资源
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && components != null)
+                components.Dispose();
+            base.Dispose(disposing);
+        }
+        #endregion
+
         /// <summary>
         /// The container is created before timer1 so that the timer is registered in it.
         /// ResumeLayout(false) ends the suspended block without forcing an immediate layout pass.

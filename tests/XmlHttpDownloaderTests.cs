@@ -124,7 +124,7 @@ public class XmlHttpDownloaderTests : IDisposable
 	}
 
 	[Fact]
-	public void CloseDuringAHeldBackResponseRaisesNoOnDateArrived()
+	public void CloseOrDisposeDuringAHeldBackResponseRaisesNoOnDateArrived()
 	{
 		var release = new ManualResetEventSlim();
 		m_handle = context =>
@@ -132,14 +132,18 @@ public class XmlHttpDownloaderTests : IDisposable
 			release.Wait(5000);
 			Reply(context, new byte[] { 1 });
 		};
-		m_downloader.Open("GET", m_url);
-		m_downloader.Send();
-		Pump(() => false, 300);
-		m_downloader.Close();
-		release.Set();
-		Pump(() => false, 1000);
-		Assert.Equal(0, m_arrived);
-		Assert.False(m_downloader.DownOK);
+		foreach (Action stop in new Action[] { m_downloader.Close, m_downloader.Dispose })
+		{
+			release.Reset();
+			m_downloader.Open("GET", m_url);
+			m_downloader.Send();
+			Pump(() => false, 300);
+			stop();
+			release.Set();
+			Pump(() => false, 1000);
+			Assert.Equal(0, m_arrived);
+			Assert.False(m_downloader.DownOK);
+		}
 	}
 
 	[Fact]
