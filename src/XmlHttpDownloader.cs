@@ -17,7 +17,7 @@ namespace lorreBex
         /// gives the "DONE" entry. Indices 5 to 10 give an empty string, and index 11 or more
         /// throws IndexOutOfRangeException.
         /// </summary>
-        string[] DownState = { $"UNSENT", $"OPENED:send方法已经被调用", $"HEADERS_RECEIVED:send方法，服务器已经产生了响应头部", $"LOADING:接收到响应体", $"DONE:文件传输结束", "" , "", "", "", "", "" };
+        string[] DownState = { "UNSENT", "OPENED:send方法已经被调用", "HEADERS_RECEIVED:send方法，服务器已经产生了响应头部", "LOADING:接收到响应体", "DONE:文件传输结束", "" , "", "", "", "", "" };
 
         private string m_DownStatusInfo;
         private object m_xmlDown;
